@@ -642,6 +642,7 @@ namespace AldeLor
         {
             RuntimeContext.ConfigurationManager.CommonPropertiesUpdated -= ConfigurationManager_CommonPropertiesUpdated;
             RuntimeContext.LogManager.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, "Unloading plugin");
+            RemoveQuickAccessLaunchers();
         }
 
         /// <inheritdoc />
