@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Intel.Unite.Common.Display;
 
 namespace Intel.Unite.Common.Display
 {

@@ -3,7 +3,6 @@
 // module reads (displays, users, common properties) is held here for the caller to set.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using Intel.Unite.Common.Command;
 using Intel.Unite.Common.Configuration;
@@ -20,14 +19,9 @@ namespace UniteHub
     /// </summary>
     public class HubRuntimeContext : IHubModuleRuntimeContext
     {
-        public HubRuntimeContext(int displayCount = 1)
-        {
-            DisplayManager = new HubDisplayManager(displayCount);
-        }
-
         public ILogManager LogManager { get; } = new HubLogManager();
         public HubConfigurationManager ConfigurationManager { get; } = new HubConfigurationManager();
-        public IHubDisplayManager DisplayManager { get; }
+        public IHubDisplayManager DisplayManager { get; } = new HubDisplayManager();
         public IMessageSender MessageSender { get; } = new HubMessageSender();
         public IHubSessionContext SessionContext { get; } = new HubSessionContext();
 
@@ -92,12 +86,7 @@ namespace UniteHub
     /// </summary>
     public class HubDisplayManager : IHubDisplayManager
     {
-        public HubDisplayManager(int displayCount)
-        {
-            AvailableDisplays = Enumerable.Range(0, displayCount).Select(x => new PhysicalDisplayInfo { Id = Guid.NewGuid() }).ToList();
-        }
-
-        public List<PhysicalDisplayInfo> AvailableDisplays { get; }
+        public List<PhysicalDisplayInfo> AvailableDisplays { get; } = new List<PhysicalDisplayInfo> { new PhysicalDisplayInfo { Id = Guid.NewGuid() } };
 
         public void ShowHubScreen(Guid displayId)
         {
