@@ -19,18 +19,27 @@ namespace UniteHub
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                var words = line.Trim().Split(new[] { ' ' }, 2);
-                var argument = words.Length > 1 ? words[1].Trim() : "";
-                Console.WriteLine("> " + line.Trim());
+                var text = line.Trim();
+                Console.WriteLine("> " + text);
+                var (command, argument) = SplitFirstWord(text);
                 try
                 {
-                    Run(module, context, words[0], argument);
+                    Run(module, context, command, argument);
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine($"{ex.GetType().Name}: {ex.Message}");
                 }
             }
+        }
+
+        /// <summary>
+        /// Splits a text into its first word and the rest, which is empty when there is none.
+        /// </summary>
+        private static (string Word, string Remainder) SplitFirstWord(string text)
+        {
+            var words = text.Split(new[] { ' ' }, 2);
+            return (words[0], words.Length > 1 ? words[1].Trim() : "");
         }
 
         /// <summary>
@@ -72,9 +81,9 @@ namespace UniteHub
                     context.ConfigurationManager.SetCommonProperty("Pin", argument);
                     break;
                 case "hub":
-                    var hubWords = argument.Split(new[] { ' ' }, 2);
-                    var hub = new HubInfo { Name = hubWords.Length > 1 ? hubWords[1] : "" };
-                    switch (hubWords[0])
+                    var (change, name) = SplitFirstWord(argument);
+                    var hub = new HubInfo { Name = name };
+                    switch (change)
                     {
                         case "connected":
                             module.HubConnected(hub);
@@ -91,8 +100,8 @@ namespace UniteHub
                     }
                     break;
                 case "key":
-                    var keyWords = argument.Split(new[] { ' ' }, 2);
-                    module.SessionKeyChanged(new KeyValuePair { Key = keyWords[0], Value = keyWords.Length > 1 ? keyWords[1] : "" });
+                    var (key, value) = SplitFirstWord(argument);
+                    module.SessionKeyChanged(new KeyValuePair { Key = key, Value = value });
                     break;
                 case "sleep":
                     Console.WriteLine("OkToSleepDisplay: " + module.OkToSleepDisplay());
