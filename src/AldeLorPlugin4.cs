@@ -131,13 +131,14 @@ namespace AldeLor
                 if (status == AppServiceConnectionStatus.Success)
                     break;
             }
-            // After every failed try the connection is disposed and null is returned, so callers
+            // When every try fails the connection is disposed and null is returned, so callers
             // must expect null.
             if (status != AppServiceConnectionStatus.Success)
             {
                 RuntimeContext.LogManager.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, $"AppService: Unable to open connection: {status} after {tries} tries...");
                 conn.Dispose();
                 conn = null;
+                return conn;
             }
             else
             {
