@@ -137,8 +137,7 @@ namespace AldeLor
             {
                 RuntimeContext.LogManager.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, $"AppService: Unable to open connection: {status} after {tries} tries...");
                 conn.Dispose();
-                conn = null;
-                return conn;
+                return null;
             }
             else
             {
@@ -344,11 +343,9 @@ namespace AldeLor
         private async Task ReadHtmlContentAsync()
         {
             _html = await GetFileContentAsStringAsync();
-            var imageBytes = GetModuleImageAsync();
-            imageBytes.Wait();
             // Blocks on the image read. On failure GetModuleImageAsync returns null and the module
             // image carries no data.
-            ModuleImage = new UniteImage { Data = imageBytes.Result };
+            ModuleImage = new UniteImage { Data = GetModuleImageAsync().Result };
         }
 
         #endregion
