@@ -425,7 +425,7 @@ namespace AldeLor
         {
             RuntimeContext.LogManager.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, "UserPresentationStart");
 
-            if (AldeLorPlugin4.IsAldeLorRunning())
+            if (IsAldeLorRunning())
             {
                 // Relaunching through the protocol brings the app forward and resends the pin
                 // before the minimize keystrokes are sent.
@@ -461,7 +461,7 @@ namespace AldeLor
                 }
             }
 
-            if (AldeLorPlugin4.IsAldeLorRunning())
+            if (IsAldeLorRunning())
             {
                 RuntimeContext.LogManager.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, @"Resuming AldeLor...");
                 // The hub is hidden first so the relaunched app in fullscreen is not covered.
@@ -661,7 +661,7 @@ namespace AldeLor
 
             // Quits only when the session has no users left and the app was not started from the
             // hub launcher button.
-            if (0 == numUsers && AldeLorPlugin4.IsAldeLorRunning())
+            if (0 == numUsers && IsAldeLorRunning())
             {
                 if (!LaunchedViaQuickAccess)
                 {
@@ -818,7 +818,7 @@ namespace AldeLor
             if (await IsAldeLorInstalled())
             {
                 // Show "EXIT ALDELOR"
-                if (AldeLorPlugin4.IsAldeLorRunning())
+                if (IsAldeLorRunning())
                 {
                     button = AldeLorCommand.AldeLorButton.ExitAldeLor;
                 }
@@ -926,7 +926,7 @@ namespace AldeLor
                     break;
 
                 case AldeLorCommand.AldeLorButton.ExitAldeLor:
-                    if (AldeLorPlugin4.IsAldeLorRunning())
+                    if (IsAldeLorRunning())
                     {
                         // The quit is skipped when the app is not running, and the hub screen is
                         // still shown and the tile updated below.
